@@ -1,0 +1,8 @@
+namespace DependsNet
+{
+    public class CustomTool
+    {
+        public string Executable;
+        public string DisplayText;
+    }
+}
