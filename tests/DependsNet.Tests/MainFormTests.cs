@@ -156,5 +156,44 @@ namespace DependsNet.Tests
 
             Assert.True(m_form.IsDisposed);
         }
+
+        [Fact]
+        public void CustomToolsOfTheConfigFileStandInBothMenus()
+        {
+            ToolStripItemCollection context = Fixtures.Field<ContextMenuStrip>(m_form, "mnuContextMenu").Items;
+            ToolStripItemCollection view = Fixtures.Field<ToolStripMenuItem>(m_form, "viewToolStripMenuItem").DropDownItems;
+
+            foreach (ToolStripItemCollection menu in new[] { context, view })
+            {
+                Assert.Equal(new[] { "Checksum", "Broken" },
+                    menu.Cast<ToolStripItem>().Where(item => item.Tag is CustomTool).Select(item => item.Text));
+            }
+        }
+
+        [Fact]
+        public void CustomToolThatCannotStartShowsItsErrorCode()
+        {
+            Fixtures.Open(m_form, Fixtures.Orphan);
+            Row("Orphan").Selected = true;
+            ToolStripItem broken = Fixtures.Field<ContextMenuStrip>(m_form, "mnuContextMenu").Items
+                .Cast<ToolStripItem>().Single(item => item.Text == "Broken");
+
+            Form box = Fixtures.Answer(DialogResult.OK, broken.PerformClick);
+
+            Assert.Matches("Error: Could not run tool /nonexistent/tool\\s+Error code: -?\\d+", Fixtures.MessageText(box));
+        }
+
+        [Fact]
+        public void ShellActionsOnARowWithoutFileWarn()
+        {
+            Fixtures.Open(m_form, Fixtures.Orphan);
+            Row("Missing").Selected = true;
+
+            foreach (string handler in new[] { "mnuShowFileProperties_Click", "mnuOpenCommandPrompt_Click" })
+            {
+                Form box = Fixtures.Answer(DialogResult.OK, () => Fixtures.Call(m_form, handler, this, EventArgs.Empty));
+                Assert.Equal("Missing file not found.", Fixtures.MessageText(box));
+            }
+        }
     }
 }
