@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Pelrorix.Utils;
 using Xunit;
 
 namespace DependsNet.Tests
@@ -194,6 +195,29 @@ namespace DependsNet.Tests
                 Form box = Fixtures.Answer(DialogResult.OK, () => Fixtures.Call(m_form, handler, this, EventArgs.Empty));
                 Assert.Equal("Missing file not found.", Fixtures.MessageText(box));
             }
+        }
+
+        [Fact]
+        public void FilterRemovesFrameworkAssembliesUntilUncheckedOrRefreshed()
+        {
+            Fixtures.Open(m_form, Fixtures.ProgramFile);
+            int count = m_list.Items.Count;
+            ToolStripMenuItem filter = Fixtures.Field<ToolStripMenuItem>(m_form, "mnuFilterFrameworkAssemblies");
+
+            filter.PerformClick();
+            Assert.True(filter.Checked);
+            Assert.Equal("DependsNet", m_list.Items[0].Text);
+            Assert.DoesNotContain(m_list.Items.Cast<ListViewItem>(), item => ((AssemblyInformation)item.Tag).IsFrameworkAssembly);
+            Assert.DoesNotContain(m_list.Items.Cast<ListViewItem>(), item => item.Text == "System.Windows.Forms");
+
+            filter.PerformClick();
+            Assert.False(filter.Checked);
+            Assert.Equal(count, m_list.Items.Count);
+
+            filter.PerformClick();
+            Fixtures.Call(m_form, "ViewRefreshMenu_Click", this, EventArgs.Empty);
+            Assert.False(filter.Checked);
+            Assert.Equal(count, m_list.Items.Count);
         }
     }
 }
