@@ -424,7 +424,7 @@ namespace DependsNet
 			viewToolStripMenuItem.DropDownItems["viewReferences"].Enabled = anyItemSelected;
 		}
 
-		private void InitalizeCustomTools()
+		private void InitializeCustomTools()
 		{
 			try
 			{
@@ -869,7 +869,7 @@ namespace DependsNet
 			this.Text = AboutForm.AssemblyTitle;
 
 			this.InitializeFileActionMenuItems();
-			this.InitalizeCustomTools();
+			this.InitializeCustomTools();
 		}
 
 		private void ViewRefreshMenu_DropDownOpening(object sender, EventArgs e)

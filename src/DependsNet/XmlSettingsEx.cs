@@ -14,8 +14,7 @@ namespace DependsNet
         public List<CustomTool> GetDefinedTools()
         {
             List<CustomTool> tools = new List<CustomTool>();
-            string tpath = "//configuration/customTools/tool";
-            XmlNodeList nodes = doc.SelectNodes(tpath);
+            XmlNodeList nodes = doc.SelectNodes("//configuration/customTools/tool");
             foreach (XmlNode node in nodes)
             {
                 try

@@ -78,9 +78,9 @@ namespace Pelrorix.Utils
             return null;
         }
 
-        public AssemblyInformation GetReferencingAssemblyInfo(AssemblyInformation refereningInfo)
+        public AssemblyInformation GetReferencingAssemblyInfo(AssemblyInformation referencingInfo)
         {
-            return this.GetReferencingAssemblyInfo(refereningInfo.Name);
+            return this.GetReferencingAssemblyInfo(referencingInfo.Name);
         }
     }
 }

@@ -54,7 +54,7 @@ namespace Pelrorix.Utils
         {
             AssemblyInformation ai = new AssemblyInformation();
             ai.Name = assemblyName;
-            ai.Visibility = GetAssemblyVisibility(ai.Name); ;
+            ai.Visibility = GetAssemblyVisibility(ai.Name);
             SetAssemblyInformation(ai);
             return ai;
         }
